@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using SharePoint.Ajax.WebParts;
-using Microsoft.SharePoint.WebControls;
 
 namespace SharePoint.Ajax
 {

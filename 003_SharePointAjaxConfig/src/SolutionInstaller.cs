@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.Security;
-using Microsoft.SharePoint.WebControls;
 
 namespace SharePoint.Ajax.Config
 {

@@ -40,7 +40,7 @@ namespace SharePoint.Ajax.Config
 			SPWebApplication app = null;
 
 			//check if the feature is at the site collection level
-			SPSiteCollection parent = properties.Feature.Parent as SPSiteCollection;
+			SPSite parent = properties.Feature.Parent as SPSite;
 			// A feature scoped to a site collection has it as parent; otherwise a web-scoped
 			// parent is tried before giving up.
 			if (parent == null)
