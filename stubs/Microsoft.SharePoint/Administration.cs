@@ -132,10 +132,7 @@ namespace Microsoft.SharePoint.Administration
         public void Deploy(DateTime deploymentTime, bool globalInstallWPPackDlls, Collection<SPWebApplication> webApplications, bool force)
         {
             foreach (SPWebApplication webApplication in webApplications)
-            {
-                if (!deployedWebApplications.Contains(webApplication))
-                    deployedWebApplications.Add(webApplication);
-            }
+                deployedWebApplications.Add(webApplication);
         }
 
         /// <summary>Retracts at once, whatever the time asked for.</summary>
