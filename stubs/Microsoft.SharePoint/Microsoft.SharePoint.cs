@@ -88,7 +88,6 @@ namespace Microsoft.SharePoint.Security
     /// The declarative permission that the receivers carry. Mono does not enforce code access
     /// security, and there is no SharePoint permission to grant here, so it makes none.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class | AttributeTargets.Method, AllowMultiple = true)]
     public sealed class SharePointPermissionAttribute : CodeAccessSecurityAttribute
     {
         public SharePointPermissionAttribute(SecurityAction action) : base(action)
