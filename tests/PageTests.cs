@@ -56,7 +56,7 @@ namespace Tests
                 Assert.Equal(1, Count(html, "src=\"/_layouts/SharePoint.Ajax/" + script + "?" + CacheKey + "\""));
             Assert.Equal(1, Count(html, "window.spWebUrl"));
             Assert.Matches("window.spWebUrl = 'http://[^/']+/sites/team';", html);
-            Assert.Equal(1, Count(html, "if (typeof(Sys.Application)=='undefined')"));
+            Assert.Equal(1, Count(html, "if (typeof(Sys)=='undefined' || typeof(Sys.Application)=='undefined')"));
         }
 
         [Fact]

@@ -62,7 +62,7 @@ namespace SharePoint.Ajax
             AtlasScriptManager.Scripts.Add(xhtmlComponentScriptRef);
 
             //  Defend against the scripts being registered, but the ScriptResource.axd HttpHandler not being configured.
-            string scriptErr = " if (typeof(Sys.Application)=='undefined'){alert('The Microsoft AJAX Library has not been enabled in web.config-- ScriptResource.axd must be registered. Please see the support page at codeplex.com/sharepointajax.');}";
+            string scriptErr = " if (typeof(Sys)=='undefined' || typeof(Sys.Application)=='undefined'){alert('The Microsoft AJAX Library has not been enabled in web.config-- ScriptResource.axd must be registered. Please see the support page at codeplex.com/sharepointajax.');}";
             // This startup script runs after the page loads, so by then Sys.Application exists if
             // the AJAX runtime was served.
             Page.ClientScript.RegisterStartupScript(GetType(), "Sys.Application", scriptErr, true);
