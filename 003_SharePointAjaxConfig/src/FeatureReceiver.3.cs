@@ -16,7 +16,7 @@ namespace SharePoint.Ajax.Config {
             SPWebApplication app = null;
             // A feature scoped to a site collection or to a single web both resolve to the hosting
             // web application.
-            SPSiteCollection site = properties.Feature.Parent as SPSiteCollection;
+            SPSite site = properties.Feature.Parent as SPSite;
             if (site == null) {
                 SPWeb targetWeb = properties.Feature.Parent as SPWeb;
                 if (targetWeb != null) {
@@ -61,6 +61,8 @@ namespace SharePoint.Ajax.Config {
             } else {
                 app.WebConfigModifications.Add(modification);
             }
+            // Saves the web application, as only saved modifications are written out.
+            app.Update();
             // Adding to the list alone leaves web.config untouched; this call writes every pending
             // modification out across the farm.
             SPFarm.Local.Services.GetValue<SPWebService>().ApplyWebConfigModifications();
