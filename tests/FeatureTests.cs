@@ -19,10 +19,11 @@ namespace Tests
             SPFeatureReceiver receiver = Program.CreateReceiver("SharePoint.Ajax.Config", "SharePoint.Ajax.Config.FeatureReceiver");
 
             receiver.FeatureActivated(farm.Properties(scope));
-            Assert.Contains("Version=3.5.0.0", Assert.Single(farm.WebApplication.WebConfigModifications).Value);
+            Assert.Contains("Version=3.5.0.0", Assert.Single(farm.WebApplication.AppliedWebConfigModifications).Value);
 
             receiver.FeatureDeactivating(farm.Properties(scope));
             Assert.Empty(farm.WebApplication.WebConfigModifications);
+            Assert.Empty(farm.WebApplication.AppliedWebConfigModifications);
         }
 
         [Fact]
@@ -45,7 +46,7 @@ namespace Tests
             receiver.FeatureActivated(farm.Properties(scope));
             receiver.FeatureDeactivating(farm.Properties(scope));
 
-            Assert.Contains("Version=1.0.61025.0", Assert.Single(farm.WebApplication.WebConfigModifications).Value);
+            Assert.Contains("Version=1.0.61025.0", Assert.Single(farm.WebApplication.AppliedWebConfigModifications).Value);
         }
 
         [Fact]
@@ -67,6 +68,15 @@ namespace Tests
             receiver.FeatureActivated(farm.Properties("webapp"));
             receiver.FeatureActivated(farm.Properties("webapp"));
             Assert.Same(farm.WebApplication, Assert.Single(farm.Solution.DeployedWebApplications));
+        }
+
+        [Fact]
+        public void SolutionInstallerFailsWhenTheSolutionCannotBeDeployed()
+        {
+            SPFeatureReceiver receiver = Program.CreateReceiver("SharePoint.Ajax.Config", "SharePoint.Ajax.Config.SolutionInstaller");
+            farm.Solution.ContainsWebApplicationResource = false;
+
+            Assert.Throws<InvalidOperationException>(() => receiver.FeatureActivated(farm.Properties("webapp")));
         }
     }
 }

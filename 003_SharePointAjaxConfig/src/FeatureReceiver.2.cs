@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Security.Permissions;
 using System.IO;
@@ -71,10 +72,6 @@ namespace SharePoint.Ajax.Config
                 throw new FileNotFoundException();
 
             AddAjaxHandlerToWebConfig(app, removeModification);
-
-            // Update persists the changed WebConfigModifications collection on the web
-            // application; without it the edit lasts only for this object.
-            app.Update();
         }
 
         public static void AddAjaxHandlerToWebConfig(SPWebApplication app, bool removeModification)
@@ -93,13 +90,20 @@ namespace SharePoint.Ajax.Config
                     Value = ScriptResource
                 }; // new SPWebConfigModification
 
-            // Remove only matches an entry equal to the one that was added, so Owner, Name, Path,
-            // Sequence, Type and Value must stay identical to those used on activation, or
-            // deactivation leaves the handler in place.
+            // Remove compares references, so the entries this feature added are found by their
+            // Owner, Name and Path.
             if (removeModification)
-                app.WebConfigModifications.Remove(modification);
+            {
+                foreach (var existing in new List<SPWebConfigModification>(app.WebConfigModifications))
+                    if (existing.Owner == modification.Owner && existing.Name == modification.Name && existing.Path == modification.Path)
+                        app.WebConfigModifications.Remove(existing);
+            }
             else
                 app.WebConfigModifications.Add(modification);
+
+            // Update persists the changed WebConfigModifications collection on the web
+            // application; without it the edit lasts only for this object and is not applied.
+            app.Update();
 
             // save modifications
             SPFarm.Local.Services.GetValue<SPWebService>().ApplyWebConfigModifications();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Security.Permissions;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
@@ -63,9 +64,6 @@ namespace SharePoint.Ajax.Config
             if (app == null) throw new FileNotFoundException();
 
             AddAjaxHandlerToWebConfig(app, removeModification);
-
-            // Saves the web application so the changed modification collection is persisted.
-            app.Update();
         }
         
         public static void AddAjaxHandlerToWebConfig(SPWebApplication app, bool removeModification)
@@ -84,8 +82,19 @@ namespace SharePoint.Ajax.Config
                        SPWebConfigModification.SPWebConfigModificationType.EnsureChildNode;
             modification.Value = ScriptResource;
 
-            if (removeModification) app.WebConfigModifications.Remove(modification);
+            if (removeModification)
+            {
+                // Remove compares references, so the entries this feature added are found by their
+                // Owner, Name and Path.
+                foreach (SPWebConfigModification existing in new List<SPWebConfigModification>(app.WebConfigModifications))
+                    if (existing.Owner == modification.Owner && existing.Name == modification.Name && existing.Path == modification.Path)
+                        app.WebConfigModifications.Remove(existing);
+            }
             else app.WebConfigModifications.Add(modification);
+
+            // Saves the web application so the changed modification collection is persisted;
+            // only saved modifications are applied.
+            app.Update();
 
             // For immediate application of web config change without the
             // SharePoint Timer Service restarting, run the following

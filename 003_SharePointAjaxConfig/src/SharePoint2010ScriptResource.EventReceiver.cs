@@ -47,9 +47,6 @@ namespace SharePoint.Ajax.Config
                 throw new FileNotFoundException();
 
             AddAjaxHandlerToWebConfig(app, removeModification);
-            // Persists the changed modification collection on the web application; without it the
-            // entry is not saved.
-            app.Update();
         }
 
         public static void AddAjaxHandlerToWebConfig(SPWebApplication app, bool removeModification)
@@ -85,6 +82,9 @@ namespace SharePoint.Ajax.Config
             {
                 app.WebConfigModifications.Add(modification);
             }
+            // Persists the changed modification collection on the web application; without it the
+            // entry is not saved, nor applied.
+            app.Update();
             // Pushes the pending modifications to the web.config files, so both an add and a
             // remove take effect only after this call.
             SPFarm.Local.Services.GetValue<SPWebService>().ApplyWebConfigModifications();

@@ -37,6 +37,7 @@ namespace SharePoint.Ajax.Config
                     }
                     catch
                     {
+                        throw;
                     }
                 }
             }

@@ -77,6 +77,7 @@ namespace Host
                 Console.WriteLine("  web.config modifications: " + farm.WebApplication.WebConfigModifications.Count);
                 foreach (SPWebConfigModification modification in farm.WebApplication.WebConfigModifications)
                     Console.WriteLine("    {0} | {1} | {2} | {3}", modification.Owner, modification.Path, modification.Name, modification.Value);
+                Console.WriteLine("  applied to web.config: " + farm.WebApplication.AppliedWebConfigModifications.Length);
                 Console.WriteLine("  solution deployed to the web application: " + (farm.Solution.DeployedWebApplications.Contains(farm.WebApplication) ? "yes" : "no"));
             }
         }
@@ -123,13 +124,14 @@ namespace Host
         public readonly SPWebApplication WebApplication = new SPWebApplication();
         public readonly SPSite Site;
         public readonly SPWeb Web;
-        public readonly SPSolution Solution = new SPSolution(Guid.NewGuid());
+        public readonly SPSolution Solution = new SPSolution(Guid.NewGuid()) { ContainsWebApplicationResource = true };
 
         public Farm()
         {
             Site = new SPSite { WebApplication = WebApplication };
             Web = new SPWeb { Site = Site };
             SPFarm.Local.Solutions.Add(Solution);
+            SPFarm.Local.Services.GetValue<SPWebService>().WebApplications.Add(WebApplication);
         }
 
         /// <summary>What SharePoint hands a receiver for the feature at the given scope.</summary>

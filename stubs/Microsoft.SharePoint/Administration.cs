@@ -41,12 +41,22 @@ namespace Microsoft.SharePoint.Administration
 
     public class SPWebService
     {
+        private readonly Collection<SPWebApplication> webApplications = new Collection<SPWebApplication>();
+
+        public Collection<SPWebApplication> WebApplications
+        {
+            get { return webApplications; }
+        }
+
         /// <summary>
-        /// SharePoint writes the web applications' pending modifications into the web.config
-        /// files of their IIS sites; there is no IIS site here, so nothing is written.
+        /// SharePoint writes the modifications that its web applications have saved into the
+        /// web.config files of their IIS sites; there is no IIS site here, so each web application
+        /// keeps them as its AppliedWebConfigModifications.
         /// </summary>
         public void ApplyWebConfigModifications()
         {
+            foreach (SPWebApplication webApplication in webApplications)
+                webApplication.AppliedWebConfigModifications = webApplication.SavedWebConfigModifications;
         }
     }
 
@@ -64,16 +74,23 @@ namespace Microsoft.SharePoint.Administration
             get { return SPFarm.Local; }
         }
 
+        /// <summary>The modifications as the last Update saved them.</summary>
+        internal SPWebConfigModification[] SavedWebConfigModifications = new SPWebConfigModification[0];
+
+        /// <summary>The modifications that web.config holds: those saved when they were last applied.</summary>
+        public SPWebConfigModification[] AppliedWebConfigModifications { get; internal set; } = new SPWebConfigModification[0];
+
         /// <summary>
         /// SharePoint saves the web application to the configuration database; there is none
-        /// here, so the object itself is all that holds its state.
+        /// here, so the object keeps a copy of its modifications as saved.
         /// </summary>
         public void Update()
         {
+            SavedWebConfigModifications = webConfigModifications.ToArray();
         }
     }
 
-    /// <summary>A change to web.config; two are equal when all their settings are.</summary>
+    /// <summary>A change to web.config; like any object, it is equal only to itself.</summary>
     public class SPWebConfigModification
     {
         public enum SPWebConfigModificationType
@@ -97,18 +114,6 @@ namespace Microsoft.SharePoint.Administration
         public uint Sequence { get; set; }
         public SPWebConfigModificationType Type { get; set; }
         public string Value { get; set; }
-
-        public override bool Equals(object obj)
-        {
-            SPWebConfigModification other = obj as SPWebConfigModification;
-            return other != null && other.Name == Name && other.Path == Path && other.Owner == Owner
-                && other.Sequence == Sequence && other.Type == Type && other.Value == Value;
-        }
-
-        public override int GetHashCode()
-        {
-            return (Name + "\n" + Path + "\n" + Owner).GetHashCode();
-        }
     }
 
     /// <summary>A solution package in the farm's solution store.</summary>
@@ -123,14 +128,21 @@ namespace Microsoft.SharePoint.Administration
 
         public Guid Id { get; private set; }
 
+        public bool ContainsWebApplicationResource { get; set; }
+
         public Collection<SPWebApplication> DeployedWebApplications
         {
             get { return deployedWebApplications; }
         }
 
-        /// <summary>Deploys at once, whatever the time asked for: there is no timer service here.</summary>
+        /// <summary>
+        /// Deploys at once, whatever the time asked for: there is no timer service here. A solution
+        /// with nothing scoped to a web application can't be deployed to one.
+        /// </summary>
         public void Deploy(DateTime deploymentTime, bool globalInstallWPPackDlls, Collection<SPWebApplication> webApplications, bool force)
         {
+            if (!ContainsWebApplicationResource)
+                throw new InvalidOperationException("The solution contains no resources scoped for a web application.");
             foreach (SPWebApplication webApplication in webApplications)
                 deployedWebApplications.Add(webApplication);
         }

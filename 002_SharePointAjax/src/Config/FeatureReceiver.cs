@@ -85,6 +85,9 @@ namespace SharePoint.Ajax.Config
             else
                 app.WebConfigModifications.Add(ajaxHandler);
 
+            //save the web application, as only saved modifications are applied
+            app.Update();
+
 			//apply the modifications through the web service
             SPFarm.Local.Services.GetValue<SPWebService>().ApplyWebConfigModifications();
         }
