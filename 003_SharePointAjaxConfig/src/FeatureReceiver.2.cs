@@ -54,17 +54,17 @@ namespace SharePoint.Ajax.Config
 
             SPWebApplication app = null;
             // the feature's parent may be a site collection
-            SPSite farm = properties.Feature.Parent as SPSite;
+            SPSite site = properties.Feature.Parent as SPSite;
 
             // otherwise fall back to the web application of the parent web
-            if (farm == null)
+            if (site == null)
             {
                 var web = properties.Feature.Parent as SPWeb;
                 if (web != null) 
                     app = web.Site.WebApplication;
             }
             else
-                app = farm.WebApplication;
+                app = site.WebApplication;
 
             // Only site-collection or web scope resolve a web application; any other parent scope
             // ends here with an exception and nothing is changed.
