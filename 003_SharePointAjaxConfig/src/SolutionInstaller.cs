@@ -29,16 +29,7 @@ namespace SharePoint.Ajax.Config
                 SPWebApplication webApp = properties.Feature.Parent as SPWebApplication;
                 if (webApp != null)
                 {
-                    Collection<SPWebApplication> targetApps = new Collection<SPWebApplication>();
-                    targetApps.Add(webApp);
-                    try
-                    {
-                        AddIfNeeded(webApp, properties.Definition.SolutionId);
-                    }
-                    catch
-                    {
-                        throw;
-                    }
+                    AddIfNeeded(webApp, properties.Definition.SolutionId);
                 }
             }
         }
